@@ -299,8 +299,10 @@ namespace Valvovio.DwarfFortress.Tools.AdjustProfile
                 textBox.Text = "" + 0;
                 return;
             }
-            int index = this.tabControl.Controls[this.tabControl.SelectedIndex].Controls.GetChildIndex(textBox);
-            this.Skills[this.tabControl.SelectedIndex, index] = Convert.ToInt32(textBox.Text);
+            // The box's own tab gives the member, as Reset and Read with the check box ticked set
+            // the boxes of every tab.
+            int index = textBox.Parent.Controls.GetChildIndex(textBox);
+            this.Skills[this.tabControl.Controls.GetChildIndex(textBox.Parent), index] = Convert.ToInt32(textBox.Text);
             
         }
 

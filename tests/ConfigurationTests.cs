@@ -194,5 +194,26 @@ namespace Tests
             Assert.All(Enumerable.Range(0, 80), j => Assert.Equal("0", this.Box(1, j).Text));
             Assert.Equal("1", this.Box(0, 1).Text);
         }
+
+        [Fact]
+        public void ResetReadAndWriteAllKeepEachMemberApart()
+        {
+            Assert.True(this.Open());
+            this.Select(0, true);
+            this.Click("buttonReset");
+            this.Click("buttonWrite");
+            Assert.All(Enumerable.Range(0, 240), k => Assert.Equal(0, this.Skill(k / 80, k % 80)));
+
+            this.memory.WriteS32((uint)this.SkillAddress(1, 3), 7);
+            this.memory.WriteS32((uint)this.SkillAddress(2, 3), 9);
+            this.Click("buttonRead");
+            Assert.Equal("7", this.Box(1, 3).Text);
+            Assert.Equal("9", this.Box(2, 3).Text);
+            Assert.Equal("0", this.Box(0, 3).Text);
+            this.Click("buttonWrite");
+            Assert.Equal(7, this.Skill(1, 3));
+            Assert.Equal(9, this.Skill(2, 3));
+            Assert.Equal(0, this.Skill(0, 3));
+        }
     }
 }
