@@ -173,11 +173,18 @@ namespace Valvovio.DwarfFortress.Tools.AdjustProfile
             if (this.openFileDialog.ShowDialog() == DialogResult.OK && this.openFileDialog.FileName != "")
             {
                 FileStream fileStream = (FileStream)this.openFileDialog.OpenFile();
+                // A profile is 320 bytes, so a shorter file is refused before any box changes.
+                if (fileStream.Length < 320)
+                {
+                    fileStream.Close();
+                    MessageBox.Show("The file is too short to be a profile.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
                 BinaryReader reader = new BinaryReader(fileStream);
                 for (int i = 0; i < 80; i++)
                 {
                     // Setting Text runs textBox_TextChanged, which clamps the value to 0–15 and
-                    // stores it in Skills. A file shorter than 320 bytes makes ReadInt32 throw.
+                    // stores it in Skills.
                     this.tabControl.Controls[this.tabControl.SelectedIndex].Controls[i].Text = "" + reader.ReadInt32();
                 }
                 reader.Close();
@@ -284,7 +291,7 @@ namespace Valvovio.DwarfFortress.Tools.AdjustProfile
             TextBox textBox = (TextBox)sender;
             // Each correction of Text re-enters this handler, and that second pass stores the
             // corrected value. Returning here keeps the out-of-range value out of Skills.
-            if (textBox.Text == "")
+            if (!Int32.TryParse(textBox.Text, out _))
             {
                 textBox.Text = "" + 0;
                 return;

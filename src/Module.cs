@@ -55,6 +55,7 @@ namespace Valvovio.DwarfFortress.Tools.AdjustProfile
             if (config.Initialize(version, memory))
             {
                 config.ShowDialog();
+                config.Dispose();
             }
             else
             {
@@ -63,6 +64,7 @@ namespace Valvovio.DwarfFortress.Tools.AdjustProfile
                 memory.Resume();
                 MessageBox.Show("Initial skill arrays are not available.\nThis module can only be used when carefully preparing for the journey.",
                                 "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                config.Dispose();
                 return;
             }
             memory.Resume();
